@@ -15,13 +15,13 @@ public partial class ArticleListViewModel : ObservableObject
     private readonly ILocalizationService _loc;
     private CancellationTokenSource _cts = new();
 
-    [ObservableProperty]
+    [ObservableProperty, NotifyPropertyChangedFor(nameof(HasNoArticles))]
     ObservableCollection<ArticleListItemDto> articles = new();
 
     [ObservableProperty]
     string? selectedCategory;
 
-    [ObservableProperty]
+    [ObservableProperty, NotifyPropertyChangedFor(nameof(HasNoArticles))]
     bool isBusy;
 
     [ObservableProperty]
@@ -38,6 +38,8 @@ public partial class ArticleListViewModel : ObservableObject
 
     [ObservableProperty]
     string currentLanguage = string.Empty;
+
+    public bool HasNoArticles => !IsBusy && Articles.Count == 0;
 
     public ArticleListViewModel(IArticleApiClient api, ILocalizationService loc)
     {
@@ -105,7 +107,7 @@ public partial class ArticleListViewModel : ObservableObject
     }
 
     [RelayCommand]
-    Task OpenAsync(ArticleListItemDto? item)
+    Task OpenArticleAsync(ArticleListItemDto? item)
     {
         if (item is null) return Task.CompletedTask;
         // The slug is escaped so characters such as '&' or '/' stay inside the query value.
