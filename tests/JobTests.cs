@@ -132,8 +132,9 @@ public class JobTests
             preferences = app.Preferences;
         }
         using var again = new Running(Sample(), preferences: preferences);
-        Assert.Contains("toolbar: PT", again.Host.Show());
-        Assert.Contains("label: Jogos antigos", again.Host.Show());
+        var restored = again.Host.Show();
+        Assert.Contains("toolbar: PT", restored);
+        Assert.Contains("label: Jogos antigos", restored);
     }
 
     [Fact]

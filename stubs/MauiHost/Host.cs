@@ -66,8 +66,9 @@ public sealed class Host : IDisposable
     /// </summary>
     public string Run(string command)
     {
-        var (verb, text) = command.Trim().Split(' ', 2) is [var v, .. var rest] ? (v, rest.FirstOrDefault() ?? "") : ("", "");
-        Action? act = verb switch
+        var words = command.Trim().Split(' ', 2);
+        var text = words.ElementAtOrDefault(1) ?? "";
+        Action? act = words[0] switch
         {
             "show" => () => { },
             "tap" => () => Tap(text),
