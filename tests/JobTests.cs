@@ -2,6 +2,7 @@ using System.Net;
 using ArticlesApi;
 using DraneRia.Shared.Enums;
 using MAUIQuaneMex.Services;
+using MAUIQuaneMex.ViewModels;
 using static MAUIQuaneMex.Tests.Running;
 
 namespace MAUIQuaneMex.Tests;
@@ -38,6 +39,13 @@ public class JobTests
         }
         using var empty = new Running([], "WinUI");
         Assert.Contains("label: No articles found.", empty.Host.Show());
+
+        empty.StopApi();
+        var list = Application.Current!.Handler!.MauiContext!.Services.GetRequiredService<ArticleListViewModel>();
+        empty.Host.Ui.Invoke(() => list.LoadCommand.Execute(null));
+        empty.Host.WaitIdle();
+        Assert.True(list.LoadCommand.ExecutionTask!.IsCompletedSuccessfully);
+        Assert.Contains("label: No articles found.", empty.Host.Show());
     }
 
     [Theory]
@@ -60,6 +68,11 @@ public class JobTests
         Assert.Contains("<body>\n<p>Some words.</p>", source.Html);
 
         app.Host.Ui.Invoke(() => { _ = Shell.Current.GoToAsync("details?slug=missing"); });
+        app.Host.WaitIdle();
+        Assert.Contains("label: Article not found", app.Host.Show());
+
+        app.StopApi();
+        app.Host.Ui.Invoke(() => { _ = Shell.Current.GoToAsync("details?slug=slug-2"); });
         app.Host.WaitIdle();
         Assert.Contains("label: Article not found", app.Host.Show());
     }

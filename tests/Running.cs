@@ -30,6 +30,8 @@ sealed class Running : IDisposable
 
     public string Run(string command) => Host.Run(command);
 
+    public void StopApi() => _api.StopAsync().GetAwaiter().GetResult();
+
     public static WebApplication StartApi(IReadOnlyList<Article> articles)
     {
         var api = ArticlesServer.Build(articles, "http://127.0.0.1:0");

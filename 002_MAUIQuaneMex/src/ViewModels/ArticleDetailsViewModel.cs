@@ -68,7 +68,8 @@ public partial class ArticleDetailsViewModel : ObservableObject
             if (string.IsNullOrEmpty(_rawContent)) return string.Empty;
             // Tags become spaces rather than nothing, so "a</p><p>b" still counts as two words.
             var plain = Regex.Replace(_rawContent, "<[^>]+>", " ");
-            var words = plain.Split(' ', StringSplitOptions.RemoveEmptyEntries).Length;
+            // A null separator splits on any white space, line breaks and tabs included.
+            var words = plain.Split((char[]?)null, StringSplitOptions.RemoveEmptyEntries).Length;
             // 100 words is 0.42, which rounds to 0 and is lifted to 1. Math.Round rounds halves to
             // even: 357 words is 1.5, giving 2, and 595 words is 2.5, also giving 2.
             var minutes = Math.Max(1, (int)Math.Round(words / 238.0));
@@ -137,6 +138,8 @@ public partial class ArticleDetailsViewModel : ObservableObject
             OnPropertyChanged(nameof(MetadataLine));
             ContentHtml   = BuildHtml(dto.Content);
         }
+        // An async void method must not let a failure escape; an unreachable server shows the not-found text.
+        catch (Exception) { NotFound = true; }
         finally { IsBusy = false; }
     }
 

@@ -98,6 +98,8 @@ public partial class ArticleListViewModel : ObservableObject
             Articles = new ObservableCollection<ArticleListItemDto>(items);
         }
         catch (OperationCanceledException) { /* ignored */ }
+        // An unreachable server leaves the list empty, which shows the no-articles text.
+        catch (Exception) { }
         finally
         {
             // A cancelled load leaves IsBusy alone because the load that cancelled it now owns the
