@@ -90,7 +90,7 @@ public partial class ArticleListViewModel : ObservableObject
             // Category names are localized, so the selected text is matched back to the enum by
             // translation; no match gives null, which loads every category.
             var selectedCategoryEnum = SelectedCategory == null || SelectedCategory == AllCategoriesLabel
-                ? (ArticleCategory?)null
+                ? null
                 : Enum.GetValues<ArticleCategory>().Cast<ArticleCategory?>()
                     .FirstOrDefault(c => _loc.GetCategory(c!.Value) == SelectedCategory);
             var items = await _api.GetAsync(_loc.CurrentCulture, selectedCategoryEnum, token);
