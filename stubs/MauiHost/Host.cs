@@ -17,6 +17,7 @@ public sealed class Host : IDisposable
 
     readonly ActivityListener _http;
     int _requests;
+    long _lastRequestEnd;
     MauiApp? _mauiApp;
 
     public UiThread Ui { get; } = new();
@@ -39,7 +40,7 @@ public sealed class Host : IDisposable
             ShouldListenTo = source => source.Name == "System.Net.Http",
             Sample = (ref ActivityCreationOptions<ActivityContext> _) => ActivitySamplingResult.AllData,
             ActivityStarted = _ => Interlocked.Increment(ref _requests),
-            ActivityStopped = _ => Interlocked.Decrement(ref _requests),
+            ActivityStopped = _ => { _lastRequestEnd = Environment.TickCount64; Interlocked.Decrement(ref _requests); },
         };
         ActivitySource.AddActivityListener(_http);
 
@@ -59,7 +60,10 @@ public sealed class Host : IDisposable
         ((IWindow)Window).Activated();
     }
 
-    public void WaitIdle() => Ui.WaitIdle(Quiet, () => _requests > 0);
+    // A response body is read after its request's activity stops, so the quiet time also counts
+    // from the last request's end.
+    public void WaitIdle() => Ui.WaitIdle(Quiet,
+        () => _requests > 0 || Environment.TickCount64 - _lastRequestEnd < Quiet.TotalMilliseconds);
 
     /// <summary>
     /// Runs one typed command, waits for the UI to settle and returns what the page then shows.
